@@ -5,6 +5,13 @@ using System.Security;
 
 namespace Microsoft.Shell
 {
+  /// <summary>
+  /// Window message numbers, as MessageHandler receives them.
+  /// </summary>
+  public enum WM
+  {
+  }
+
   [SuppressUnmanagedCodeSecurity]
   static class NativeMethods
   {
