@@ -70,6 +70,8 @@ namespace VLC_Setup_Helper.Tests
     public void FinderReadsTheInstallFromTheRegistry()
     {
       const string key = @"SOFTWARE\VideoLAN\VLC";
+      // The key is the test's own: it is deleted at the end, so no installed VLC may have it.
+      Assert.Null(Registry.LocalMachine.OpenSubKey(key));
       using (var vlc = Registry.LocalMachine.CreateSubKey(key))
       {
         vlc.SetValue("InstallDir", _vlc);
