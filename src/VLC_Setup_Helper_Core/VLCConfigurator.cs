@@ -41,11 +41,12 @@ namespace VLC_Setup_Helper_Core
         throw new UACException("Windows refused to write " + hosts, ex);
       }
 
-      var lines = File.Exists(SettingsFile) ? File.ReadAllLines(SettingsFile).ToList() : new List<string>();
+      string settings = SettingsFile;
+      var lines = File.Exists(settings) ? File.ReadAllLines(settings).ToList() : new List<string>();
       Set(lines, "extraintf", "http");
       Set(lines, "http-password", password);
-      Directory.CreateDirectory(Path.GetDirectoryName(SettingsFile));
-      File.WriteAllLines(SettingsFile, lines);
+      Directory.CreateDirectory(Path.GetDirectoryName(settings));
+      File.WriteAllLines(settings, lines);
     }
 
     /// <summary>
@@ -53,8 +54,9 @@ namespace VLC_Setup_Helper_Core
     /// </summary>
     public static string LoadPassword()
     {
-      if (!File.Exists(SettingsFile)) return DefaultPassword;
-      string line = File.ReadAllLines(SettingsFile).FirstOrDefault(l => l.StartsWith("http-password="));
+      string settings = SettingsFile;
+      if (!File.Exists(settings)) return DefaultPassword;
+      string line = File.ReadAllLines(settings).FirstOrDefault(l => l.StartsWith("http-password="));
       string password = line == null ? "" : line.Substring("http-password=".Length);
       return password.Length > 0 ? password : DefaultPassword;
     }
