@@ -289,6 +289,7 @@ namespace VLC_Setup_Helper {
                         Mouse.OverrideCursor = null;
                     }
                     catch (UACException) {
+                        Mouse.OverrideCursor = null;
                         // Elevation is only retried when UAC applies; otherwise elevating would
                         // not help, so the user is told the file could not be written.
                         if (UACService.NeedUAC()) {
@@ -302,6 +303,7 @@ namespace VLC_Setup_Helper {
                         return false;
                     }
                     catch (UnauthorizedAccessException) {
+                        Mouse.OverrideCursor = null;
                         if (UACService.NeedUAC()) {
                             UACRestart(arg);
                         }
@@ -344,6 +346,7 @@ namespace VLC_Setup_Helper {
                 }
             }
             catch (Exception ex) {
+                Mouse.OverrideCursor = null;
                 MetroMessageBoxDispatcher.Instance.Show(
                                                         "Something went wrong during the setup process. It is very likely that VLC is still running (maybe on another user's account) and you should exit it manually. " +
                                                         "Windows says: " + ex.Message, "VLC Setup",
