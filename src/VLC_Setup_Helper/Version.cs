@@ -15,7 +15,7 @@ namespace VLC_Setup_Helper
         System.Version version = Assembly.GetExecutingAssembly().GetName().Version;
 
         // Minor is padded to two digits, so version 2.5 gives "2.05".
-        return version.Major + "." + string.Format("{0:00}", int.Parse(version.Minor.ToString()));
+        return version.Major + "." + string.Format("{0:00}", version.Minor);
       }
     }
 
