@@ -426,9 +426,9 @@ namespace VLC_Setup_Helper {
         }
 
         private void RefreshUI() {
-            string path32 = VLCFinder.VLCFolder;
-            if (VLCFinder.Is64Bit() && String.IsNullOrEmpty(path32)) {
-                path32 = VLCFinder.VLCFolder64;
+            string path = VLCFinder.VLCFolder;
+            if (VLCFinder.Is64Bit() && String.IsNullOrEmpty(path)) {
+                path = VLCFinder.VLCFolder64;
             }
             // Only VLC 2.1 gets the password panel; for other versions the Internet setup controls
             // appear instead.
